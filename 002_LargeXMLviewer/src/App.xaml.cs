@@ -4,6 +4,7 @@ using System.Windows;
 using LargeXMLviewer.Classes;
 using Microsoft.Shell;
 using TorriNo;
+using RegistryStorage = LargeXMLviewer.Classes.RegistryStorage;
 
 namespace LargeXMLviewer
 {

@@ -55,14 +55,14 @@ namespace LargeXMLviewer
                 catch (WebException e)
                 {
                     // An HTTP error status can still carry a body, and that body is shown instead
-                    // of failing. Only when there is no response at all does the method return
+                    // of failing. Only when there is no response at all is the error thrown
                     // below.
                     response = e.Response;
                     responseEx = e;
                                     
                 }
-                // Returns without creating the temp file or the local stream.
-                if (response == null) return;
+                // The window shows the error and closes; no temp file or local stream is made.
+                if (response == null) throw responseEx;
 
                 using (Stream remoteStream = response.GetResponseStream())
                 {

@@ -101,8 +101,8 @@ namespace LargeXMLviewer
         }
 
         /// <summary>
-        /// Returns the length of the first run of CR/LF characters in the first 10000 bytes, e.g. 2
-        /// for "\r\n" and 1 for "\n". Falls back to the platform newline length when there is none.
+        /// Returns the length of the first line break in the first 10000 bytes, 2 for "\r\n" and 1
+        /// for "\n" or "\r". Falls back to the platform newline length when there is none.
         /// </summary>
         private int detectEndOfLineCharCount()
         {
@@ -113,7 +113,7 @@ namespace LargeXMLviewer
 
                 string parte = Encoding.Default.GetString(buffer, 0, readed);
 
-                System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(parte, "([\r\n]+)");
+                System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(parte, "\r\n|\r|\n");
                 if (!match.Success) return Environment.NewLine.Length;
 
                 return match.Groups[0].Value.Length;

@@ -406,7 +406,8 @@ namespace LargeXMLviewer
                 if (line2 != -1 && this.IsNewSearch)
                 {
                     // The occurrence count starts only after the first hit of a new search, not on
-                    // each find next.
+                    // each find next. It counts the term searched now.
+                    this.SearchOccurrencesWorker = new SearchOccurrencesWorker(SourceStream, cVyhledejText.Text, cOccurrences, cStatusBar);
                     this.SearchOccurrencesWorker.RunWorkerAsync();
                 }
                 

@@ -2,7 +2,7 @@ namespace LargeXMLviewer.Classes
 {
     public class  RegistryStorage:TorriNo.RegistryStorage
     {
-        public RegistryStorage(string appNameforRegistry) : base(appNameforRegistry, TorriNo.RegistryStorageType.CurrentUser)
+        public RegistryStorage(string appNameforRegistry) : base(appNameforRegistry, TorriNo.RegistryStorageType.CURRENT_USER)
         {
         }
 

@@ -48,7 +48,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Bylo naimportováno:.
+        ///   Looks up a localized string similar to Bylo naimportováno: {0} nových, {1} již v seznamu.
         /// </summary>
         internal static string ByloNaimportovano {
             get {
@@ -75,7 +75,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Chyba v XML na řádku {0}, sloupci {1}.
+        ///   Looks up a localized string similar to Chyba v XML.
         /// </summary>
         internal static string Chyba_v_XML {
             get {
@@ -174,7 +174,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to MB, {0} řádků.
+        ///   Looks up a localized string similar to {0}, {1} řádků.
         /// </summary>
         internal static string MB_řádků {
             get {
@@ -228,7 +228,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to O programu.
+        ///   Looks up a localized string similar to O programu {0}.
         /// </summary>
         internal static string O_aplikaci {
             get {
@@ -372,7 +372,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Textové soubory (*.txt)|*.txt.
+        ///   Looks up a localized string similar to Textové soubory (*.txt).
         /// </summary>
         internal static string Textové_soubory {
             get {
@@ -426,7 +426,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Všechny soubory (*.*)|*.*.
+        ///   Looks up a localized string similar to Všechny soubory (*.*).
         /// </summary>
         internal static string Všechny_soubory {
             get {
@@ -444,7 +444,7 @@ namespace LargeXMLviewer.Languages {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to XML dokumenty (*.xml, *.xslt)|*.xml;*.xslt.
+        ///   Looks up a localized string similar to XML dokumenty (*.xml, *.xslt).
         /// </summary>
         internal static string XML_dokumenty {
             get {

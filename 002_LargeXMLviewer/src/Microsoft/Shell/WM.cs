@@ -1,0 +1,9 @@
+namespace Microsoft.Shell
+{
+    /// <summary>
+    /// Window message numbers, as NativeMethods.MessageHandler receives them.
+    /// </summary>
+    internal enum WM
+    {
+    }
+}
