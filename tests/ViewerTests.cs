@@ -44,6 +44,10 @@ namespace Tests
             LocalFileXmlSourceStream crlf = load(tempFile(Document.Replace("\n", "\r\n")));
             Assert.Equal(7, crlf.GetLinesCount());
             Assert.Equal(new[] { "  <c>hello</c>", "</root>", null }, crlf.GetLinesFromPosition(5, 3));
+
+            string withByteOrderMark = Path.GetTempFileName();
+            File.WriteAllText(withByteOrderMark, Document, new UTF8Encoding(true));
+            Assert.Equal(new[] { "  <a>Hello</a>" }, load(withByteOrderMark).GetLinesFromPosition(3, 1));
         }
 
         [Fact]

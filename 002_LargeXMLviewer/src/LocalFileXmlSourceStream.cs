@@ -47,8 +47,11 @@ namespace LargeXMLviewer
             int endOfLineCharCount = detectEndOfLineCharCount();
             using (Stream dataStream = GetDataStream())
             {
-                using (StreamReader reader = new StreamReader(dataStream))
+                using (StreamReader reader = new StreamReader(dataStream, new UTF8Encoding(false)))
                 {
+                    // The reader skips a byte order mark, so the first line starts after it.
+                    reader.Peek();
+                    position = reader.CurrentEncoding.GetPreamble().Length;
                     while (!reader.EndOfStream)
                     {                        
                         if (worker.CancellationPending) break;
