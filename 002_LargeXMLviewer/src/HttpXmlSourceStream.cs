@@ -65,9 +65,8 @@ namespace LargeXMLviewer
                 if (response == null) throw responseEx;
 
                 using (Stream remoteStream = response.GetResponseStream())
+                using (StreamWriter destFile = new StreamWriter(File.Create(LocalFilePath)))
                 {
-                    StreamWriter destFile = new StreamWriter(File.Create(LocalFilePath));
-
                     long position = 0;
                     int actualProgress = 0;
                     double actualMBytesReaded = 0;
@@ -127,8 +126,6 @@ namespace LargeXMLviewer
                             }
                         }
                     }
-
-                    destFile.Close();
                 }
             }
             finally

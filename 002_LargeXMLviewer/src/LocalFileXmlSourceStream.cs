@@ -153,26 +153,25 @@ namespace LargeXMLviewer
         internal override int FindNextTerm(int startLineNumber, string term, bool isRegExpSearch)
         {
             string lowerTerm = term.ToLower();
-            StreamReader sourceStreamReader = openFileAtLine(startLineNumber);
-
-            int currentLine = startLineNumber;
-
-            while (!sourceStreamReader.EndOfStream)
+            using (StreamReader sourceStreamReader = openFileAtLine(startLineNumber))
             {
-                string line = sourceStreamReader.ReadLine();
+                int currentLine = startLineNumber;
 
-                if ((isRegExpSearch && System.Text.RegularExpressions.Regex.IsMatch(line, term, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
-                    ||
-                    (!isRegExpSearch && line.ToLower().IndexOf(lowerTerm) >= 0)
-                    )
+                while (!sourceStreamReader.EndOfStream)
                 {
-                    sourceStreamReader.Close();
-                    return currentLine;
+                    string line = sourceStreamReader.ReadLine();
+
+                    if ((isRegExpSearch && System.Text.RegularExpressions.Regex.IsMatch(line, term, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                        ||
+                        (!isRegExpSearch && line.ToLower().IndexOf(lowerTerm) >= 0)
+                        )
+                    {
+                        return currentLine;
+                    }
+                    currentLine++;
                 }
-                currentLine++;
             }
 
-            sourceStreamReader.Close();
             return -1;
         }
 
@@ -245,18 +244,17 @@ namespace LargeXMLviewer
         }
 
         /// <summary>
-        /// Copies raw bytes, so the copy keeps the source encoding and line breaks.
+        /// Copies raw bytes, so the copy keeps the source encoding and line breaks. The source is
+        /// opened first, so on Windows a destination that is the source file itself fails to open
+        /// instead of being emptied.
         /// </summary>
         internal override void SaveCopyToFile(string destFilePath)
         {
-            Stream destStream = File.Create(destFilePath);
-            Stream sourceStream = GetDataStream();
-
-            sourceStream.CopyTo(destStream);
-
-            sourceStream.Close();
-
-            destStream.Close();
+            using (Stream sourceStream = GetDataStream())
+            using (Stream destStream = File.Create(destFilePath))
+            {
+                sourceStream.CopyTo(destStream);
+            }
         }
 
         internal override long GetDataSize()

@@ -75,11 +75,11 @@ namespace LargeXMLviewer
 
         /// <summary>
         /// Runs on the UI thread and shows a count such as "42x". The status bar is reset whether
-        /// the run finished or was cancelled.
+        /// the run finished, failed or was cancelled; a failed run shows no count.
         /// </summary>
         private void SearchOccurrencesWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (!e.Cancelled)
+            if (!e.Cancelled && e.Error == null)
             {
                 cOccurrences.Content = e.Result + "x";
                 cOccurrences.Visibility = Visibility.Visible;

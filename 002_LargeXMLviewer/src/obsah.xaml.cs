@@ -32,7 +32,7 @@ namespace LargeXMLviewer
             application = (App)App.Current;
             // Kept for the lifetime of the window because the new-version link also reads its
             // InstallatorUrl.
-            updateManager = new UpdateManager(application.MySettings, "http://www.vendor.example/files/programy/large-xml-viewer/");
+            updateManager = new UpdateManager(application.MySettings, "https://www.vendor.example/files/programy/large-xml-viewer/");
 
             // titulek musí obsahovat i verzi, v designeru to nejde
             // http://msdn.microsoft.com/en-us/library/system.windows.window.titleproperty.aspx 

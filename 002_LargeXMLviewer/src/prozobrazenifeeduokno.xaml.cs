@@ -105,6 +105,8 @@ namespace LargeXMLviewer
             // Escheptiuy Elements that waits until separate download Thread is compleeted
             cInfoOSouboru.Content = "";
             setEnableToElementsDuringProgress(false);
+            // RefreshContent must not read the stream while the worker rebuilds it.
+            IsLoading = true;
 
             // Object BackgroundWorker will control and run our asynchrons function DownloadWorker_DoWork
             DownloadWorker = new BackgroundWorker();
@@ -336,10 +338,23 @@ namespace LargeXMLviewer
         /// <returns></returns>
         private bool IsValidSearchText()
         {
-            // Only an empty string is rejected; whitespace alone is still searched.
+            // An empty string is rejected, and so is a pattern that does not parse when the pattern
+            // search is on; whitespace alone is still searched.
             if (cVyhledejText.Text == "")
             {
                 return false;
+            }
+
+            if (cVyhledejRegExp.IsChecked == true)
+            {
+                try
+                {
+                    new System.Text.RegularExpressions.Regex(cVyhledejText.Text);
+                }
+                catch (ArgumentException)
+                {
+                    return false;
+                }
             }
 
             return true;
@@ -391,10 +406,12 @@ namespace LargeXMLviewer
                     // nezdařilo se najít řetězec
                     MessageBox.Show(Languages.translates.Zadany_vyraz_nebyl_nalezen ?? "", Languages.translates.Hledání, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
-
-                this.IsNotHumanInteraction = true;
-                this.cPosuvnik.Value = this.cPosuvnik.Maximum - line2;
-                this.IsNotHumanInteraction = false;
+                else
+                {
+                    this.IsNotHumanInteraction = true;
+                    this.cPosuvnik.Value = this.cPosuvnik.Maximum - line2;
+                    this.IsNotHumanInteraction = false;
+                }
 
                 if (!discardRefresh)
                     RefreshContent();
