@@ -347,9 +347,11 @@ namespace LargeXMLviewer
 
             if (cVyhledejRegExp.IsChecked == true)
             {
+                // RefreshContent asks once per shown line, so the pattern is parsed through the
+                // static Regex cache, with the options the searches use, not anew each time.
                 try
                 {
-                    new System.Text.RegularExpressions.Regex(cVyhledejText.Text);
+                    System.Text.RegularExpressions.Regex.IsMatch("", cVyhledejText.Text, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 }
                 catch (ArgumentException)
                 {
