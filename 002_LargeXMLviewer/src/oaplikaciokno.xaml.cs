@@ -8,7 +8,7 @@ using System.Diagnostics;
 namespace LargeXMLviewer
 {
     /// <summary>
-    /// Interaction logic for oAplikacioKno.xaml
+    /// Interaction logic for oaplikaciokno.xaml
     /// </summary>
     public partial class OAplikaciOkno : Window
     {
