@@ -38,7 +38,7 @@ namespace TorriNo
         /// </summary>
         protected string getValue(string name, string defaultValue)
         {
-            RegistryKey key = (root).OpenSubKey(getPath);
+            RegistryKey key = root.OpenSubKey(getPath);
             if (key != null)
             {
                 // ToString turns non-string registry values into text; a null default with a
@@ -55,7 +55,7 @@ namespace TorriNo
 
         protected void setValue(string name, string value)
         {
-            RegistryKey key = (root).OpenSubKey(getPath, true);
+            RegistryKey key = root.OpenSubKey(getPath, true);
             if (key == null)
             {
                 // Creates the key on first write, so reads before any write always fall back to

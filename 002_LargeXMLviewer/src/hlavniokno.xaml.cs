@@ -130,7 +130,7 @@ namespace LargeXMLviewer
                         cLink.Visibility = System.Windows.Visibility.Visible;
                     }
                 }
-                catch (WebException ex)
+                catch (WebException)
                 {
                     // Only a WebException is handled. The link then shows the failure text but
                     // still points to the installer.

@@ -57,7 +57,7 @@ namespace Microsoft.Shell
             {
                 // The shell returns argv as one block. It is released here even when copying an
                 // argument throws.
-                IntPtr p = _LocalFree(argv);
+                _LocalFree(argv);
             }
         }
         #endregion
